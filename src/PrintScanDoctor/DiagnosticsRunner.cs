@@ -42,7 +42,7 @@ namespace Ixvevo.PrintScanDoctor
                 }
 
                 // Fix if appropriate
-                if (TestType.AllChecks == request.Type)
+                if (RequestType.AllChecks == request.Type)
                 {
                     // If Diagnose threw, DiagnoseInfo may be unset; the resulting exception is
                     // caught here and recorded as a fix failure.

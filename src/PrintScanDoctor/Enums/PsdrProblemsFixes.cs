@@ -82,6 +82,8 @@ namespace Ixvevo.PrintScanDoctor.Enums
             { DetectedProblemId.PortMismatchDetected, "Found a printer port mismatch" },
             { DetectedProblemId.PortIPAddressUnreachable, "IP Address of the configured printer port is not reachable" },
             { DetectedProblemId.DeviceInstanceIsDisabled, "Device is disabled in device manager" },
+            { DetectedProblemId.DeviceSWUninstallNeeded, "Device software needs to be uninstalled and installed again" },
+            { DetectedProblemId.DeviceRestartNeeded, "Device needs a restart of the system" },
             { DetectedProblemId.PrinterUSBCableDisconnected, "No usb connection between system and printer" },
             { DetectedProblemId.PrinterConnectionProblem, "Printer is either powered off or not connected to the system through USB, ethernet or wifi" },
             { DetectedProblemId.PrinterStatePaused, "The printer is paused." },

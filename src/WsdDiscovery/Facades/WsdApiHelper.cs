@@ -71,8 +71,10 @@ namespace Ixvevo.WsdDiscovery.Facades
         [SuppressMessage("Microsoft.Design", "CA1024:UsePropertiesWhereAppropriate", Justification = "Makes sense as a method.")]
         public IReadOnlyList<IPAddress> GetHostNames()
         {
-            // Touching the network stuff counts as a facade.
-            return Dns.GetHostEntry(Environment.MachineName).AddressList;
+            // Touching the network stuff counts as a facade. The environment variable
+            // WSD_DISCOVERY_HOST, when set, names the host to resolve instead of this machine
+            // (for example "localhost", so that probes leave through loopback only).
+            return Dns.GetHostEntry(Environment.GetEnvironmentVariable("WSD_DISCOVERY_HOST") ?? Environment.MachineName).AddressList;
         }
 
         /// <summary>

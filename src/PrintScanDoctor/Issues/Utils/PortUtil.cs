@@ -1,4 +1,3 @@
-using Ixvevo.PrintScanDoctor.DataCollectors;
 using Ixvevo.PrintScanDoctor.Enums;
 using Ixvevo.PrintScanDoctor.Issues.Shared;
 using System;
@@ -110,7 +109,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             }
         }
 
-        private static bool IsModelNameMatchingWithPrintQueueData(PrintQueue queueData, string modelName)
+        internal static bool IsModelNameMatchingWithPrintQueueData(PrintQueue queueData, string modelName)
         {
             LoggerUtil.LogInfo($"QueueName={queueData.QueueName}, modelName={modelName}");
             if (string.IsNullOrEmpty(modelName))
