@@ -15,6 +15,7 @@ namespace Ixvevo.Stubs.ExtensionHost
         private readonly Machine machine;
         private readonly RpcServer rpcServer;
         private readonly PrinterNetwork printers;
+        private bool disposed;
 
         private MachineHost(Machine machine)
         {
@@ -58,6 +59,11 @@ namespace Ixvevo.Stubs.ExtensionHost
         /// </summary>
         public void Dispose()
         {
+            if (disposed)
+            {
+                return;
+            }
+            disposed = true;
             rpcServer.Dispose();
             printers.Dispose();
         }
