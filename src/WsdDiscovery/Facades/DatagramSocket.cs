@@ -219,51 +219,11 @@ namespace HP.WsdDiscovery.Facades
             }
 
             /// <summary>
-            /// Sends one character as one datagram.
-            /// </summary>
-            public override void Write(char value)
-            {
-                Write(new[] { value }, 0, 1);
-            }
-
-            /// <summary>
-            /// Sends the characters as one datagram.
-            /// </summary>
-            public override void Write(char[] buffer, int index, int count)
-            {
-                WriteAsync(buffer, index, count).GetAwaiter().GetResult();
-            }
-
-            /// <summary>
-            /// Sends the text as one datagram.
-            /// </summary>
-            public override void Write(string value)
-            {
-                WriteAsync(value).GetAwaiter().GetResult();
-            }
-
-            /// <summary>
             /// Sends the characters as one datagram.
             /// </summary>
             public override Task WriteAsync(char[] buffer, int index, int count)
             {
                 return Send(Encoding.GetBytes(buffer, index, count));
-            }
-
-            /// <summary>
-            /// Sends the text as one datagram.
-            /// </summary>
-            public override Task WriteAsync(string value)
-            {
-                return value == null ? Task.CompletedTask : Send(Encoding.GetBytes(value));
-            }
-
-            /// <summary>
-            /// Sends the characters as one datagram.
-            /// </summary>
-            public override Task WriteAsync(ReadOnlyMemory<char> buffer, CancellationToken cancellationToken = default(CancellationToken))
-            {
-                return Send(Encoding.GetBytes(buffer.ToArray()));
             }
 
             /// <summary>

@@ -19,17 +19,6 @@ namespace HP.WsdDiscovery.Facades
         private UdpClient _udpClient;
 
         /// <summary>
-        /// Gets the local address and port the client is bound to, or null before Bind.
-        /// </summary>
-        public IPEndPoint LocalEndPoint
-        {
-            get
-            {
-                return _udpClient == null ? null : (IPEndPoint)_udpClient.Client.LocalEndPoint;
-            }
-        }
-
-        /// <summary>
         /// Creates the UDP client bound to a local address and port (0 = any free port).
         /// </summary>
         /// <param name="localEndPoint"></param>
@@ -53,18 +42,8 @@ namespace HP.WsdDiscovery.Facades
         public virtual void JoinMulticastGroup(IPAddress group, IPAddress localAddress)
         {
             UdpClient client = BoundClient();
-            if (group.AddressFamily == AddressFamily.InterNetwork)
-            {
-                client.JoinMulticastGroup(group, localAddress);
-                client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, localAddress.GetAddressBytes());
-            }
-            else
-            {
-                // IPv6 memberships and the multicast interface are chosen by interface index.
-                client.JoinMulticastGroup((int)localAddress.ScopeId, group);
-                client.Client.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.MulticastInterface, (int)localAddress.ScopeId);
-            }
-
+            client.JoinMulticastGroup(group, localAddress);
+            client.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, localAddress.GetAddressBytes());
             client.MulticastLoopback = true;
         }
 
