@@ -124,7 +124,7 @@ namespace Ixvevo.WsdDiscovery.Interfaces
         string Hostname { get; set; }
 
         /// <summary>
-        /// Gets or sets the IEEE 1284 device id, for example "MFG:HP;MDL:LaserJet 400;".
+        /// Gets or sets the IEEE 1284 device id, for example "MFG:Velvito-Calmelix;MDL:Calmelix Inkline 3720;".
         /// </summary>
         string DeviceId { get; set; }
 

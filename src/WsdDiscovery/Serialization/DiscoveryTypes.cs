@@ -103,48 +103,11 @@ namespace HP.Libs.WsdDiscovery.Serialization
     }
 
     /// <summary>
-    /// The resolve match (wsd:ResolveMatch).
+    /// The resolve match (wsd:ResolveMatch); it holds the same elements as a probe match.
     /// </summary>
     [XmlType("ResolveMatchType", Namespace = WsdNamespaces.Discovery)]
-    public class ResolveMatchType
+    public class ResolveMatchType : ProbeMatchType
     {
-        /// <summary>
-        /// Gets or sets the endpoint reference (wsa:EndpointReference).
-        /// </summary>
-        [XmlElement("EndpointReference", Namespace = WsdNamespaces.Addressing)]
-        public EndpointReferenceType EndpointReference { get; set; }
-
-        /// <summary>
-        /// Gets or sets the types (wsd:Types), for example "wsdp:Device".
-        /// </summary>
-        [XmlElement("Types", Namespace = WsdNamespaces.Discovery)]
-        public string Types { get; set; }
-
-        /// <summary>
-        /// Gets or sets the scopes (wsd:Scopes). Mapped so that it does not land in Any, where
-        /// the vendor extension must come first.
-        /// </summary>
-        [XmlElement("Scopes", Namespace = WsdNamespaces.Discovery)]
-        public string Scopes { get; set; }
-
-        /// <summary>
-        /// Gets or sets the transport addresses (wsd:XAddrs), separated by spaces.
-        /// </summary>
-        [XmlElement("XAddrs", Namespace = WsdNamespaces.Discovery)]
-        public string XAddrs { get; set; }
-
-        /// <summary>
-        /// Gets or sets the metadata version (wsd:MetadataVersion). Mapped so that it does not
-        /// land in Any, where the vendor extension must come first.
-        /// </summary>
-        [XmlElement("MetadataVersion", Namespace = WsdNamespaces.Discovery)]
-        public string MetadataVersion { get; set; }
-
-        /// <summary>
-        /// Gets or sets the elements not mapped above, such as hpd:VendorExtension.
-        /// </summary>
-        [XmlAnyElement]
-        public XElement[] Any { get; set; }
     }
 
     /// <summary>

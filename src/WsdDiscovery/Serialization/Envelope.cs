@@ -126,7 +126,7 @@ namespace HP.WsdDiscovery.Serialization
         public string Hostname { get; set; }
 
         /// <summary>
-        /// Gets or sets the device id (hpd:DeviceId), for example "MFG:HP;MDL:LaserJet 400;".
+        /// Gets or sets the device id (hpd:DeviceId), for example "MFG:Velvito-Calmelix;MDL:Calmelix Inkline 3720;".
         /// </summary>
         [XmlElement("DeviceId", Namespace = WsdNamespaces.VendorExtension)]
         public string DeviceId { get; set; }
