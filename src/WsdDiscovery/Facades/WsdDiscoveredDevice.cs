@@ -314,7 +314,7 @@ namespace Ixvevo.WsdDiscovery.Facades
                             }
 
                             // DeviceId is a semicolon-separated list of KEY:value pairs, for
-                            // example "MFG:Velvito-Calmelix;MDL:Calmelix Inkline 3720;". Keys are matched without regard
+                            // example "MFG:HP;MDL:LaserJet 400;". Keys are matched without regard
                             // to case. A pair with more than one colon is ignored.
                             foreach (var entry in DeviceId.Split(';'))
                             {
