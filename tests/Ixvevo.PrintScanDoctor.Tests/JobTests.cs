@@ -50,15 +50,17 @@ namespace Ixvevo.PrintScanDoctor.Tests
         }
 
         [Fact]
-        public void PrintJobStuckInQueueClearsJobs()
+        public void PrintJobStuckInQueueStartsStoppedSpoolerAndClearsJobs()
         {
             const string queue = "Calmelix Inkline 8650 (VCI8650C3)";
             using (var machine = new TestMachine())
             {
+                machine.Service("Spooler")["status"] = 1;
+
                 JObject response = Test("PrintJobStuckInQueue", queue, "AllChecks");
 
-                Assert.Equal(new[] { "JobsStuckInPrintQueue" }, Problems(response));
-                Assert.Equal(new[] { "ClearAllPrintJobs:Success" }, Actions(response));
+                Assert.Equal(new[] { "SpoolerNotRunning", "JobsStuckInPrintQueue" }, Problems(response));
+                Assert.Equal(new[] { "StartSpoolerService:Success", "ClearAllPrintJobs:Success" }, Actions(response));
                 Assert.Empty(machine.Queue(queue)["jobs"]);
                 Assert.Equal("NoProblemFound", (string)Test("PrintJobStuckInQueue", queue)["DiagnoseInfo"]["Result"]);
             }

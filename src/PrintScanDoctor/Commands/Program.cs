@@ -92,8 +92,8 @@ namespace Ixvevo.PrintScanDoctor.Commands
                     {
                         response.SetDiagnoseFailed(DiagnoseResult.InvalidTestId, ErrorMessages.InvalidTestID);
                     }
-                    // These two checks read no queue, and must run while the spooler is stopped.
-                    else if (testId != TestId.PrintSpooler && testId != TestId.DriverCheck && !PrintUtil.GetPrintQueueList().Contains(request.PrintQueueName))
+                    // Neither of these two checks reads a queue, so neither needs a queue name.
+                    else if (testId != TestId.PrintSpooler && testId != TestId.DriverCheck && !CommonUtil.IsPrintQueueInstalled(request.PrintQueueName))
                     {
                         response.SetDiagnoseFailed(DiagnoseResult.InvalidPrintQueueName, ErrorMessages.InvalidPrintQueueName);
                     }

@@ -58,23 +58,34 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
         }
 
         /// <summary>
-        /// Null when the queue is not installed. Otherwise the queue's name, port and driver, and
-        /// the model name of the device node it was made for (empty when it has none).
+        /// Whether the queue has a key under the registry's printers key, which the registry holds
+        /// while the spooler is stopped.
+        /// </summary>
+        internal static bool IsPrintQueueInstalled(string queueName)
+        {
+            return RegistryUtil.GetRegistrySubKeys(RegistryConstants.RegistryPrinterPath).Contains(queueName);
+        }
+
+        /// <summary>
+        /// Null when the queue is not installed. Otherwise the queue's name, port and driver, read
+        /// from its registry key so that a stopped spooler does not hide them, and the model name
+        /// of the device node it was made for (empty when it has none).
         /// </summary>
         internal static PrintQueue PnpGetPrintQueueData(string queueName)
         {
             LoggerUtil.LogEntry("queueName=" + queueName);
-            if (!PrintUtil.GetPrintQueueList().Contains(queueName))
+            if (!IsPrintQueueInstalled(queueName))
             {
                 LoggerUtil.LogExit("Print queue not installed.");
                 return null;
             }
 
+            string queueKeyPath = RegistryConstants.RegistryPrinterPath + queueName;
             PrintQueue printQueue = new PrintQueue
             {
                 QueueName = queueName,
-                PortName = PrintUtil.GetPrinterPortName(queueName) ?? string.Empty,
-                DriverName = PrintUtil.GetPrinterDriverName(queueName) ?? string.Empty
+                PortName = RegistryUtil.GetRegistryValue(queueKeyPath, RegistryConstants.Port) ?? string.Empty,
+                DriverName = RegistryUtil.GetRegistryValue(queueKeyPath, RegistryConstants.PrinterDriver) ?? string.Empty
             };
 
             string deviceInstanceId = GetDeviceInstanceId(queueName);
