@@ -1,5 +1,5 @@
-// Stand-in for the RPC endpoint of the Windows extension: the local named pipe
-// "HPPrintScanDoctorExtRpcEndpoint" that the Bridge client calls (one JSON line in, one out).
+// Stand-in for the RPC endpoint of the Windows extension: the local named pipe that DeviceHelper
+// names, which the Bridge client calls (one JSON line in, one out).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
@@ -154,6 +155,11 @@ namespace Ixvevo.PrintScanDoctor.Tests
                 Assert.Equal("InvalidPrintQueueName", (string)Test("PrintQueueErrors", "No such queue")["DiagnoseInfo"]["Result"]);
                 Assert.Equal("InvalidTestId", (string)Test(42, HealthyQueue)["DiagnoseInfo"]["Result"]);
                 Assert.Equal("InvalidGroupTestId", (string)JArray.Parse(Commands.Program.Run("group", "{\"Id\":7}"))[0]["DiagnoseInfo"]["Result"]);
+                foreach (string unreadable in new[] { "", "{\"Id\":\"Bogus\"}", "{\"Id\":\"PrintSpooler\"" })
+                {
+                    Console.SetIn(new StringReader(unreadable));
+                    Assert.Equal(2, Commands.Program.Main(new[] { "test" }));
+                }
                 machine.Dispose();
                 Assert.Equal("DesktopExtensionNotRunning", (string)Test("PrintJobStuckInQueue", HealthyQueue)["DiagnoseInfo"]["Result"]);
             }

@@ -29,13 +29,25 @@ namespace Ixvevo.PrintScanDoctor.Commands
                 return 2;
             }
 
-            Console.WriteLine(Run(args[0], Console.In.ReadToEnd()));
+            string response;
+            try
+            {
+                response = Run(args[0], Console.In.ReadToEnd());
+            }
+            catch (JsonException e)
+            {
+                Console.Error.WriteLine("unreadable request: " + e.Message);
+                return 2;
+            }
+
+            Console.WriteLine(response);
             return 0;
         }
 
         /// <summary>
         /// Runs one request of the given verb and returns the response JSON: one PsdrTestResponse
-        /// for "test", an array of them for "group".
+        /// for "test", an array of them for "group". A request that can't be read throws a
+        /// JsonException.
         /// </summary>
         public static string Run(string verb, string requestJson)
         {
@@ -43,7 +55,7 @@ namespace Ixvevo.PrintScanDoctor.Commands
             object response;
             if (verb == "group")
             {
-                PsdrGroupTestRequest groupRequest = JsonConvert.DeserializeObject<PsdrGroupTestRequest>(requestJson, JsonSettings);
+                PsdrGroupTestRequest groupRequest = ReadRequest<PsdrGroupTestRequest>(requestJson);
                 PsdrTestRequest request = new PsdrTestRequest
                 {
                     PrintQueueName = groupRequest.PrintQueueName,
@@ -67,12 +79,26 @@ namespace Ixvevo.PrintScanDoctor.Commands
             }
             else
             {
-                PsdrTestRequest request = JsonConvert.DeserializeObject<PsdrTestRequest>(requestJson, JsonSettings);
+                PsdrTestRequest request = ReadRequest<PsdrTestRequest>(requestJson);
                 response = RunTests(request, new[] { request.Id }).Single();
             }
 
             LoggerUtil.LogExit();
             return JsonConvert.SerializeObject(response, JsonSettings);
+        }
+
+        /// <summary>
+        /// The request read from its JSON; an empty input throws as cut-off JSON does.
+        /// </summary>
+        private static T ReadRequest<T>(string requestJson)
+        {
+            T request = JsonConvert.DeserializeObject<T>(requestJson, JsonSettings);
+            if (request == null)
+            {
+                throw new JsonSerializationException("The request is empty.");
+            }
+
+            return request;
         }
 
         /// <summary>
