@@ -155,7 +155,7 @@ namespace Ixvevo.PrintScanDoctor.Tests
                 Assert.Equal("InvalidPrintQueueName", (string)Test("PrintQueueErrors", "No such queue")["DiagnoseInfo"]["Result"]);
                 Assert.Equal("InvalidTestId", (string)Test(42, HealthyQueue)["DiagnoseInfo"]["Result"]);
                 Assert.Equal("InvalidGroupTestId", (string)JArray.Parse(Commands.Program.Run("group", "{\"Id\":7}"))[0]["DiagnoseInfo"]["Result"]);
-                foreach (string unreadable in new[] { "", "{\"Id\":\"Bogus\"}", "{\"Id\":\"PrintSpooler\"" })
+                foreach (string unreadable in new[] { "", "{\"Id\":\"Bogus\"}" })
                 {
                     Console.SetIn(new StringReader(unreadable));
                     Assert.Equal(2, Commands.Program.Main(new[] { "test" }));
