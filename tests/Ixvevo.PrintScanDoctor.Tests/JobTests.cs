@@ -91,11 +91,14 @@ namespace Ixvevo.PrintScanDoctor.Tests
             const string queue = "Calmelix Deskline 6630 series";
             using (var machine = new TestMachine())
             {
+                machine.Queue(queue)["status"] = 1 | 1024; // paused while printing
+
                 JObject response = Test("PrintQueueErrors", queue, "AllChecks");
 
                 Assert.Equal(new[] { "PrinterStatePaused" }, Problems(response));
                 Assert.Equal(new[] { "SetPrinterStatusResume:Success" }, Actions(response));
-                Assert.Equal(0, (int)machine.Queue(queue)["status"]);
+                Assert.Equal("Success", (string)response["FixInfo"]["Result"]);
+                Assert.Equal(1024, (int)machine.Queue(queue)["status"]);
                 Assert.Equal("NoProblemFound", (string)Test("PrintQueueErrors", queue)["DiagnoseInfo"]["Result"]);
             }
         }
@@ -186,7 +189,10 @@ namespace Ixvevo.PrintScanDoctor.Tests
                 var received = new ConcurrentBag<string>();
                 var server = new WsdDiscoveryServer(new WsdApiHelper());
                 server.Received += (sender, args) => received.Add(args.Device.Id + " " + args.Device.Address);
+                int stopped = 0;
+                server.Stopped += (sender, args) => stopped++;
                 Assert.True(await server.Start(TimeSpan.FromSeconds(3)));
+                Assert.Equal(0, stopped);
                 await Task.Delay(2000);
                 server.Stop();
                 string[] printers = machine.Machine["printers"].Select(p => "urn:uuid:" + p["id"] + " " + p["address"]).OrderBy(p => p).ToArray();

@@ -74,6 +74,9 @@ namespace Ixvevo.PrintScanDoctor.Tests
             using (var machine = new TestMachine())
             {
                 ((JArray)machine.Machine["queues"]).Add(JObject.FromObject(new { name = queueName, driver = "Calmelix Laserline 540 series", port = "IP_127.0.0.40", status = 0, attributes = 3648, jobs = new string[0] }));
+                // No port matches yet, and the queue, having no Dxp model, takes no WSD port.
+                Assert.Equal("", PortUtil.FindMatchingPrinterPort(new DiagnosticsData(queueName)));
+
                 var ports = (JArray)machine.Machine["ports"];
                 foreach (string port in new[] { "IP_540_7F2EE", "IP4_540_VCL540B2_7F2EE_00000_40", "IPH_540_VCL540B2_82242_00000", "IP6_540_VCL540B2_7F2EE_00000" })
                 {
@@ -89,18 +92,28 @@ namespace Ixvevo.PrintScanDoctor.Tests
         {
             const string wsdQueue = "Calmelix Laserline 2210 (VCL2210A1)";
             const string wsdPort = "WSD-ac74070a57894ff6a2e28de02f6564ee";
+            const string unknownWsdPort = "WSD-9d1c2b3a4e5f46a7b8c9d0e1f2a3b4c5";
             using (var machine = new TestMachine())
             {
                 Assert.Equal("USB001", PortUtil.FindMatchingPrinterPort(new DiagnosticsData("Calmelix Inkline 3720 series")));
                 Assert.Equal(wsdPort, PortUtil.FindMatchingPrinterPort(new DiagnosticsData(wsdQueue)));
 
+                // A hand-added queue named after the WSD port's friendly name takes that port.
+                var queues = (JArray)machine.Machine["queues"];
+                queues.Add(JObject.FromObject(new { name = "VCL2210A1 (Calmelix Laserline 2210)", driver = "Calmelix Laserline 2210 series", port = "LPT1:", status = 0, attributes = 2624, jobs = new string[0] }));
+                Assert.Equal(wsdPort, PortUtil.FindMatchingPrinterPort(new DiagnosticsData("VCL2210A1 (Calmelix Laserline 2210)")));
+
+                // A WSD port with no printer behind it has no host name, so it takes no IPH_ port.
+                queues.Add(JObject.FromObject(new { name = "Calmelix Inkline 9120 (VCI9120E5)", driver = "Calmelix Inkline 9120 series", port = unknownWsdPort, status = 0, attributes = 2624, jobs = new string[0], deviceInstanceId = @"SWD\PRINTENUM\" + unknownWsdPort }));
                 var ports = (JArray)machine.Machine["ports"];
+                ports.Add(JObject.FromObject(new { name = unknownWsdPort, kind = "wsd", printer = "5b6c7d8e-1f20-4a3b-9c4d-5e6f7a8b9c0d" }));
                 foreach (string port in new[] { "IP4_2210_VCL2210A1_127.0.0.21", "IPH_540_VCL540B2_82242_00000", "IPH_2210_VCL2210A1_C7DF7_00000" })
                 {
                     ports.Add(JObject.FromObject(new { name = port, kind = "tcpip", hostName = "127.0.0.21" }));
                 }
 
                 Assert.Equal("IPH_2210_VCL2210A1_C7DF7_00000", PortUtil.FindMatchingPrinterPort(new DiagnosticsData(wsdQueue)));
+                Assert.Equal(unknownWsdPort, PortUtil.FindMatchingPrinterPort(new DiagnosticsData("Calmelix Inkline 9120 (VCI9120E5)")));
             }
         }
 
@@ -154,6 +167,24 @@ namespace Ixvevo.PrintScanDoctor.Tests
             var computer = new WsdDiscoveredDevice();
             Assert.False(await computer.Initialize(ProbeMatches("wsdp:Device pub:Computer"), new WsdApiHelper()));
             Assert.Null(computer.Name);
+        }
+
+        [Fact]
+        public async Task TimerTickMayStartTheTimerAgain()
+        {
+            int ticks = 0;
+            var timer = new WsdTimer { Interval = TimeSpan.FromMilliseconds(50) };
+            timer.Tick += (sender, args) =>
+            {
+                if (++ticks == 1)
+                {
+                    timer.Start();
+                }
+            };
+            timer.Start();
+            await Task.Delay(1000);
+            Assert.Equal(2, ticks);
+            Assert.False(timer.IsEnabled);
         }
 
         [Fact]

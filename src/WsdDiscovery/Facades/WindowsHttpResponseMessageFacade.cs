@@ -46,12 +46,14 @@ namespace Ixvevo.WsdDiscovery.Facades
         {
             _netResponseMessage = response;
 
-            // The request and content facades are built only when the response has both a request
-            // message and content. If either is missing, RequestMessage and Content both stay
-            // null.
-            if (response != null && response.RequestMessage != null && response.Content != null)
+            // Each facade is built only when the response has that part; a missing one stays null.
+            if (response != null && response.RequestMessage != null)
             {
                 _requestMessage = new WindowsHttpRequestMessageFacade(response.RequestMessage);
+            }
+
+            if (response != null && response.Content != null)
+            {
                 _content = new WindowsHttpContentFacade(response.Content);
             }
         }
@@ -138,9 +140,9 @@ namespace Ixvevo.WsdDiscovery.Facades
 
             if (_netResponseMessage != null)
             {
-                // The result is a new facade around the same response; disposing either facade
-                // disposes the shared response.
-                return new WindowsHttpResponseMessageFacade(_netResponseMessage.EnsureSuccessStatusCode());
+                // The result is this facade, so disposing it disposes this one.
+                _netResponseMessage.EnsureSuccessStatusCode();
+                return this;
             }
 
             throw new InvalidOperationException();
@@ -367,8 +369,8 @@ namespace Ixvevo.WsdDiscovery.Facades
         /// <returns></returns>
         public override string ToString()
         {
-            // ReasonPhrase.ToUpper throws when the reason phrase is null.
-            string message = "HTTP/" + this.Version + " " + this.StatusCode + " " + this.ReasonPhrase.ToUpper() + "\r\n";
+            // A null reason phrase gives an empty one.
+            string message = "HTTP/" + this.Version + " " + this.StatusCode + " " + this.ReasonPhrase?.ToUpper() + "\r\n";
             message = this.Headers.Aggregate(message, (current, hdr) => current + (hdr.Key + ": " + hdr.Value + "\r\n"));
             message += "\r\n";
             return message;

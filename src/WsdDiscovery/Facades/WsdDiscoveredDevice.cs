@@ -214,11 +214,12 @@ namespace Ixvevo.WsdDiscovery.Facades
 
             if (xAddress != null)
             {
+                IWsdTransferDevice wstransfer = null;
                 try
                 {
                     // An injected factory replaces the default transfer device, for example in
                     // tests.
-                    var wstransfer = this.WsdTransferDeviceFactory == null
+                    wstransfer = this.WsdTransferDeviceFactory == null
                         ? new WsdTransferDevice(this.ApiHelper)
                         : this.WsdTransferDeviceFactory();
 
@@ -251,7 +252,6 @@ namespace Ixvevo.WsdDiscovery.Facades
                                 this.ModelName = wstransfer.ModelName;
                             }
 
-                            // The transfer device is not disposed when GetMetadata throws.
                             wstransfer.Dispose();
                             
                             return true;
@@ -263,6 +263,7 @@ namespace Ixvevo.WsdDiscovery.Facades
                 }
                 catch (Exception ex)
                 {
+                    wstransfer?.Dispose();
                     LoggerUtil.LogInfo("WsdDiscoveredDevice::GetMetadata exception : " + ex.Message);
                 }
             }
@@ -336,11 +337,9 @@ namespace Ixvevo.WsdDiscovery.Facades
                                 }
                             }
 
-                            // This throws NullReferenceException when the Manufacturer is "HP" but
-                            // no MDL key was found. The surrounding Initialize then logs the
-                            // exception and returns false. For example, model "LaserJet 400"
-                            // becomes "HP LaserJet 400".
-                            if (Manufacturer == "HP" && !ModelName.StartsWith("HP", StringComparison.OrdinalIgnoreCase))
+                            // For example, model "LaserJet 400" becomes "HP LaserJet 400". Without
+                            // an MDL key the model name stays null.
+                            if (Manufacturer == "HP" && ModelName != null && !ModelName.StartsWith("HP", StringComparison.OrdinalIgnoreCase))
                             {
                                 ModelName = "HP " + ModelName;
                             }

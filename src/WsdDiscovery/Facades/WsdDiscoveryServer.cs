@@ -77,9 +77,9 @@ namespace Ixvevo.WsdDiscovery.Facades
                     bRet = bRetTmp && bRet;
 
                 }
-            // Raised once all interfaces have been sent to, with a null device. The timer callback
-            // raises Stopped again when the last timer expires.
-            if (Stopped != null)
+            // With no timer armed, no interface sent, so Stopped is raised here with a null
+            // device. Otherwise the timer callback raises it when the last timer expires.
+            if (Stopped != null && _timerList.Count == 0)
             {
                 var wsdDiscoveryReceivedEventArgs = new WsdDiscoveryReceivedEventArgs {Device = null};
                 Stopped.Invoke(this, wsdDiscoveryReceivedEventArgs);
@@ -300,7 +300,12 @@ namespace Ixvevo.WsdDiscovery.Facades
                 bRet = true;
             }
             else
-                Stop();
+            {
+                // Only this interface's socket is closed; the others keep listening.
+                socket.MessageReceived -= Server_MessageReceived;
+                socket.Dispose();
+                _socketList.Remove(socket);
+            }
 
             return bRet;
         }

@@ -124,6 +124,7 @@ namespace Ixvevo.WsdDiscovery.Facades
             }
 
             byte[] bytes = Encoding.UTF8.GetBytes(xml);
+            IWindowsHttpResponseMessage response = null;
 
             try
             {
@@ -135,7 +136,7 @@ namespace Ixvevo.WsdDiscovery.Facades
                     {
                         c.ContentTypeHeader = "application/soap+xml";
                         httpClient.Timeout = timeout;
-                        IWindowsHttpResponseMessage response =
+                        response =
                             await httpClient.PostAsync(uri, c, System.Threading.CancellationToken.None);
                         response.EnsureSuccessStatusCode();
                         // The caller owns the returned response and disposes it.
@@ -150,6 +151,8 @@ namespace Ixvevo.WsdDiscovery.Facades
             }
             catch (Exception e)
             {
+                // A response that failed EnsureSuccessStatusCode is not returned, so it is disposed here.
+                response?.Dispose();
                 LoggerUtil.LogInfo("WsdSoapBase:SoapPost - got exception:" + e.Message);
             }
             return null;

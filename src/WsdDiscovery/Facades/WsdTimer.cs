@@ -42,12 +42,13 @@ namespace Ixvevo.WsdDiscovery.Facades
         /// </summary>
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
+            // Stopped before Tick, so a handler may Start the timer again. Stop is safe to
+            // repeat, because _timer is nulled after disposal.
+            Stop();
             if (Tick != null)
             {
                 Tick(this, null);
             }
-            // Stop is safe to repeat, because _timer is nulled after disposal.
-            Stop();
         }
 
         public void Stop()

@@ -43,10 +43,11 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
 
                 // Per-flag reporting happens only when the status shares a bit with this mask. A
                 // status of zero, or one with only unmasked bits, leaves the result at
-                // NoProblemFound.
+                // NoProblemFound. The named bits (0 to 26, 134217727) outside the mask, such as
+                // busy, printing or warming up, are normal activity and are not reported.
                 if ((printerStatus & 117315839) != 0)
                 {
-                    UpdatePrinterStatusAllErrors(printerStatus);
+                    UpdatePrinterStatusAllErrors(printerStatus & ~(134217727 & ~117315839));
                 }
             }
             catch (AggregateException e)

@@ -162,8 +162,8 @@ namespace Ixvevo.PrintScanDoctor.Issues.Shared
             }
 
             // This is a substring match: the queue name only has to contain the host name. An
-            // empty host name matches any queue.
-            if (queueData != null && queueData.QueueName.Contains(host))
+            // empty host name matches no queue.
+            if (queueData != null && !string.IsNullOrEmpty(host) && queueData.QueueName.Contains(host))
             {
                 Utils.LoggerUtil.LogInfo("Found the device....." + device.ModelName);
                 foundDevice = true;

@@ -63,21 +63,20 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                     string deviceStatus = statusString.ToObject<string>();
                     if (deviceStatus.Contains("Status"))
                     {
-                        // Expects "X: statusCode, Y: problemCode". A line with no comma leaves
-                        // data with one element, so data[1] throws.
+                        // Expects "X: statusCode, Y: problemCode". A missing part reads as 0,
+                        // never as the codes of the entry before.
+                        statusCode = problemCode = "0";
                         string[] data = deviceStatus.Split(',');
                         if (data[0] != null)
                         {
                             string[] status = data[0].Split(':');
                             if (status.Length > 1)
                             {
-                                // statusCode and problemCode are not reset between entries, so a
-                                // malformed entry reuses the codes from the one before.
                                 statusCode = status[1].Trim();
                             }
                         }
 
-                        if (data[1] != null)
+                        if (data.Length > 1 && data[1] != null)
                         {
                             string[] status = data[1].Split(':');
                             if (status.Length > 1)
@@ -129,8 +128,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             int resultStatus = 2;
             deviceEnableInfo = null;
             JObject jsonObject = EnableDevice(deviceId, deviceClass);
-            // A null reply throws here, unlike GetDeviceStatusList, which checks for null.
-            if (!jsonObject.HasValues)
+            if (jsonObject == null || !jsonObject.HasValues)
             {
                 return resultStatus;
             }

@@ -41,7 +41,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
 
             try
             {
-                Ping pingSender = new Ping();
+                using Ping pingSender = new Ping();
                 // Send throws for unresolvable hosts; that case is logged and reported as not
                 // pinging.
                 if(IPStatus.Success == pingSender.Send(ipOrHostName).Status)
@@ -112,9 +112,8 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             }
 
             Uri httpUri = new Uri(uri);
-            // A new HttpClient per call, never disposed, can tie up sockets if this is called
-            // often.
-            HttpClient httpClient = new HttpClient();
+            // A new HttpClient per call, disposed with its connections when the call ends.
+            using HttpClient httpClient = new HttpClient();
             HttpResponseMessage response = new HttpResponseMessage();
 
             try

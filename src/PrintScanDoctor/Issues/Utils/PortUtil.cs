@@ -95,9 +95,9 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
 
         private static bool IsWsdPortMatchingWithDxpModelName(PrintQueue queueData, string wsdPortName)
         {
-            // An empty friendly name contains no model number unless DxpModelNumber is itself
-            // empty, in which case Contains returns true and the first WSD port matches.
-            if (ReadWsdPortFriendlyName(wsdPortName, false).Contains(queueData.DxpModelNumber))
+            // An empty DxpModelNumber, as on a queue that is not Dxp, matches no port.
+            if (!string.IsNullOrEmpty(queueData.DxpModelNumber) &&
+                ReadWsdPortFriendlyName(wsdPortName, false).Contains(queueData.DxpModelNumber))
             {
                 LoggerUtil.LogInfo("Friendly name contains Dxp Model Number.");
                 return true;
@@ -150,7 +150,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             List<string> tcpIpPortsList = PrintUtil.GetTcpIpPrinterPortsList();
 
             //Check host name containing tcp ports.
-            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IPH_") && port.Contains(wsdPortHostName));
+            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IPH_") && !string.IsNullOrEmpty(wsdPortHostName) && port.Contains(wsdPortHostName));
             if (!string.IsNullOrWhiteSpace(matchingTcpIpPortName))
             {
                 LoggerUtil.LogInfo($"Tcp port matching with hostname, " +
@@ -159,7 +159,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             }
 
             //Check Ipv6 containing tcp ports.
-            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IP6_") && port.Contains(wsdPortHostName));
+            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IP6_") && !string.IsNullOrEmpty(wsdPortHostName) && port.Contains(wsdPortHostName));
             if (!string.IsNullOrWhiteSpace(matchingTcpIpPortName))
             {
                 LoggerUtil.LogInfo($"Tcp port matching with IPV6, " +
@@ -168,7 +168,8 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             }
 
             //Check Ipv4 containing tcp ports.
-            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IP4_") && port.Contains(wsdPortHostName) && port.Contains(wsdPortIpAddress));
+            // An IP4_ port made by GetIpOrHostNameForCreatePort ends with the address's last octet.
+            matchingTcpIpPortName = tcpIpPortsList.Find(port => port.StartsWith("IP4_") && port.Contains(wsdPortHostName) && port.EndsWith("_" + wsdPortIpAddress.Split('.').Last()));
             if (!string.IsNullOrWhiteSpace(matchingTcpIpPortName))
             {
                 LoggerUtil.LogInfo($"Tcp port matching with IPV4, " +
@@ -214,7 +215,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             string matchingTcpIpPortName = null;
 
             string queueDataHash = string.Empty;
-            MD5 md5Hash = MD5.Create();
+            using MD5 md5Hash = MD5.Create();
             try
             {
                 // On failure the hash stays empty, and IsPrintQueueDataHashInPortName rejects an
@@ -339,9 +340,8 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                     if (IsWsdPortMatchingWithPrintQueueData(queueData, wsdPortName))
                     {
                         matchingTcpIpPort = FindMatchingTcpIpPrinterPort(wsdPortName);
-                        // On a WSD match with no TCP/IP twin, matchingPortName is still empty
-                        // here, so an empty string is returned, not the WSD port name.
-                        matchingPortName = matchingTcpIpPort ?? matchingPortName;
+                        // On a WSD match with no TCP/IP twin, the WSD port itself is returned.
+                        matchingPortName = matchingTcpIpPort ?? wsdPortName;
                         return matchingPortName;
                     }
                 }
@@ -352,7 +352,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                     if (IsWsdPortMatchingWithDxpModelName(queueData, wsdPortName))
                     {
                         matchingTcpIpPort = FindMatchingTcpIpPrinterPort(wsdPortName);
-                        matchingPortName = matchingTcpIpPort ?? matchingPortName;
+                        matchingPortName = matchingTcpIpPort ?? wsdPortName;
                         return matchingPortName;
                     }
                 }
@@ -610,7 +610,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             string portNameHashCode = "";
             string portNameHwIdHashCode = "";
 
-            MD5 md5Hash = MD5.Create();
+            using MD5 md5Hash = MD5.Create();
             try
             {
                 //hasing of printer queue name

@@ -201,8 +201,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             asyncTask.Wait();
             retValue = asyncTask.Result;
 
-            // Reading Count here assumes the helper returned an array, not null.
-            LoggerUtil.LogExit(string.Format("portsArrayCount={0}", retValue.Count));
+            LoggerUtil.LogExit(string.Format("portsArrayCount={0}", retValue?.Count));
 
             return retValue;
         }
@@ -232,7 +231,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                 }
             }
 
-            LoggerUtil.LogExit(string.Format("tcpIpPortListCount={0}", retValue.Count));
+            LoggerUtil.LogExit(string.Format("tcpIpPortListCount={0}", retValue?.Count));
             return retValue;
         }
 
@@ -259,7 +258,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                 }
             }
 
-            LoggerUtil.LogExit(string.Format("wsdPortListCount={0}", retValue.Count));
+            LoggerUtil.LogExit(string.Format("wsdPortListCount={0}", retValue?.Count));
             return retValue;
         }
 
@@ -288,7 +287,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                 }
             }
 
-            LoggerUtil.LogExit(string.Format("networkPrinterPortsListCount={0}", retValue.Count));
+            LoggerUtil.LogExit(string.Format("networkPrinterPortsListCount={0}", retValue?.Count));
             return retValue;
         }
     }

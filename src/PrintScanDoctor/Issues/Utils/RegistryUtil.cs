@@ -115,7 +115,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             try
             {
                 // The key is opened read-only.
-                var regKey = Registry.LocalMachine.OpenSubKey(keyPath);
+                using var regKey = Registry.LocalMachine.OpenSubKey(keyPath);
                 if (regKey != null)
                 {
                     names = regKey.GetSubKeyNames();

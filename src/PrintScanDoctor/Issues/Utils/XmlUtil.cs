@@ -57,7 +57,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                 String ipAddress = element.Descendants("{http://www.hp.com/schemas/imaging/con/dictionaries/1.0/}IPv4Address").First().Value;
                 // Only trusts the IPv6 address when the adapter reports the same IPv4 address the
                 // request was sent to, so an adapter for another interface is skipped.
-                if (protocolURI.Contains(ipAddress))
+                if (new Uri(protocolURI).Host == ipAddress)
                 {
                     ipV6Address = CommonUtil.GetFormattedIpv6Address(element.Descendants("{http://www.hp.com/schemas/imaging/con/dictionaries/1.0/}IPv6Address").First().Value);
                 }
