@@ -45,9 +45,9 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
                 // status of zero, or one with only unmasked bits, leaves the result at
                 // NoProblemFound. The named bits (0 to 26, 134217727) outside the mask, such as
                 // busy, printing or warming up, are normal activity and are not reported.
-                if ((printerStatus & 117315839) != 0)
+                if ((printerStatus & Constants.PrinterStatusErrorMask) != 0)
                 {
-                    UpdatePrinterStatusAllErrors(printerStatus & ~(134217727 & ~117315839));
+                    UpdatePrinterStatusAllErrors(printerStatus & ~(134217727 & ~Constants.PrinterStatusErrorMask));
                 }
             }
             catch (AggregateException e)
@@ -124,33 +124,33 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
 
             var printerErrorCodes = new Dictionary<int, DetectedProblemId>()
             {
-                { 1, DetectedProblemId.PrinterStatePaused },
-                { 2, DetectedProblemId.PrinterStateError },
-                { 4, DetectedProblemId.PrinterStatePendingDeletion },
-                { 8, DetectedProblemId.PrinterStatePaperJam },
-                { 16, DetectedProblemId.PrinterStateOutOfPaper },
-                { 32, DetectedProblemId.PrinterStateManualFeedState },
-                { 64, DetectedProblemId.PrinterStatePaperProblem },
-                { 128, DetectedProblemId.PrinterStateOffline },
-                { 256, DetectedProblemId.PrinterStateIOActive },
-                { 512, DetectedProblemId.PrinterStateBusy },
-                { 1024, DetectedProblemId.PrinterStatePrinting },
-                { 2048, DetectedProblemId.PrinterStateOutputBinFull },
-                { 4096, DetectedProblemId.PrinterStateNotAvailable },
-                { 8192, DetectedProblemId.PrinterStateWaiting },
-                { 16384, DetectedProblemId.PrinterStateProcessing },
-                { 32768, DetectedProblemId.PrinterStateInitializing },
-                { 65536, DetectedProblemId.PrinterStateWarmingUp },
-                { 131072, DetectedProblemId.PrinterStateTonerLow },
-                { 262144, DetectedProblemId.PrinterStateNoToner },
-                { 524288, DetectedProblemId.PrinterStatePagePunt },
-                { 1048576, DetectedProblemId.PrinterStateUserIntervention },
-                { 2097152, DetectedProblemId.PrinterStateOutOfMemory },
-                { 4194304, DetectedProblemId.PrinterStateDoorOpen },
-                { 8388608, DetectedProblemId.PrinterStateServerUnknown },
-                { 16777216, DetectedProblemId.PrinterStatePowerSave },
-                { 33554432, DetectedProblemId.PrinterStateServerOffline },
-                { 67108864, DetectedProblemId.PrinterStateNeedDriverUpdate }
+                { Constants.PrinterStatusPausedFlag, DetectedProblemId.PrinterStatePaused },
+                { Constants.PrinterStatusErrorFlag, DetectedProblemId.PrinterStateError },
+                { Constants.PrinterStatusPendingDeletionFlag, DetectedProblemId.PrinterStatePendingDeletion },
+                { Constants.PrinterStatusPaperJamFlag, DetectedProblemId.PrinterStatePaperJam },
+                { Constants.PrinterStatusPaperOutFlag, DetectedProblemId.PrinterStateOutOfPaper },
+                { Constants.PrinterStatusPaperFeedFlag, DetectedProblemId.PrinterStateManualFeedState },
+                { Constants.PrinterStatusPaperProblemFlag, DetectedProblemId.PrinterStatePaperProblem },
+                { Constants.PrinterStatusOfflineFlag, DetectedProblemId.PrinterStateOffline },
+                { Constants.PrinterStatusIOActiveFlag, DetectedProblemId.PrinterStateIOActive },
+                { Constants.PrinterStatusBusyFlag, DetectedProblemId.PrinterStateBusy },
+                { Constants.PrinterStatusPrintingFlag, DetectedProblemId.PrinterStatePrinting },
+                { Constants.PrinterStatusOutputBinFullFlag, DetectedProblemId.PrinterStateOutputBinFull },
+                { Constants.PrinterStatusNotAvailableFlag, DetectedProblemId.PrinterStateNotAvailable },
+                { Constants.PrinterStatusWaitingFlag, DetectedProblemId.PrinterStateWaiting },
+                { Constants.PrinterStatusProcessingFlag, DetectedProblemId.PrinterStateProcessing },
+                { Constants.PrinterStatusInitializingFlag, DetectedProblemId.PrinterStateInitializing },
+                { Constants.PrinterStatusWarmingUp, DetectedProblemId.PrinterStateWarmingUp },
+                { Constants.PrinterStatusTonerLowFlag, DetectedProblemId.PrinterStateTonerLow },
+                { Constants.PrinterStatusNoTonerFlag, DetectedProblemId.PrinterStateNoToner },
+                { Constants.PrinterStatusPagePuntFlag, DetectedProblemId.PrinterStatePagePunt },
+                { Constants.PrinterStatusUsrInterventionFlag, DetectedProblemId.PrinterStateUserIntervention },
+                { Constants.PrinterStatusOutOfMemoryFlag, DetectedProblemId.PrinterStateOutOfMemory },
+                { Constants.PrinterStatusDoorOpenFlag, DetectedProblemId.PrinterStateDoorOpen },
+                { Constants.PrinterStatusServerUnknownFlag, DetectedProblemId.PrinterStateServerUnknown },
+                { Constants.PrinterStatusPowerSaveFlag, DetectedProblemId.PrinterStatePowerSave },
+                { Constants.PrinterStatusServerOfflineFlag, DetectedProblemId.PrinterStateServerOffline },
+                { Constants.PrinterStatusNeedDrvUpdateFlag, DetectedProblemId.PrinterStateNeedDriverUpdate }
             };
 
             var problemMessages = from keyvalue in printerErrorCodes

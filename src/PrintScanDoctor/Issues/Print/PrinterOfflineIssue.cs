@@ -72,7 +72,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
                 LoggerUtil.LogInfo(String.Format("Get printer attributes {0}", attributes));
 
                 // This tests a single bit, so other attribute bits do not affect the result.
-                if ((attributes & 0x0400) == 0x0400) // PrinterAttributes.WorkOffline
+                if ((attributes & Constants.PrinterAttributeOfflineFlag) == Constants.PrinterAttributeOfflineFlag)
                 {
                     this.isPrinterAttributeOffline = true;
 
@@ -87,7 +87,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
 
                 // Only the offline bit matters; any other status bits set at the same time are
                 // ignored.
-                if ((status & 0x00000080) == 0x00000080) // PRINTER_STATUS_OFFLINE in the print spooler API
+                if ((status & Constants.PrinterStatusOfflineFlag) == Constants.PrinterStatusOfflineFlag)
                 {
                     this.isPrinterStatusOffline = true;
 
