@@ -39,8 +39,8 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
         public static int GetDeviceStatusList(string deviceId, string deviceClass, out List<DeviceStatusInfo> deviceStatusList)
         {
             LoggerUtil.LogEntry("deviceId=" + deviceId + ", deviceClass=" + deviceClass);
-            // 2 is the "no result" value that callers test for and retry on.
-            int resultStatus = 2;
+            // NoMatchingDevicesFound is the "no result" value that callers test for and retry on.
+            int resultStatus = Constants.NoMatchingDevicesFound;
             string deviceProblem = null, statusCode = null, problemCode = null;
             deviceStatusList = null;
             JObject jsonObject = GetDeviceStatus(deviceId, deviceClass);
@@ -51,7 +51,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
 
             resultStatus = jsonObject["resultStatus"].ToObject<int>();
 
-            if (resultStatus != 2)
+            if (resultStatus != Constants.NoMatchingDevicesFound)
             {
                 deviceStatusList = new List<DeviceStatusInfo>();
                 JArray resultStrings = jsonObject["resultStrings"].ToObject<JArray>();
@@ -125,7 +125,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
         public static int EnableDeviceResponseList(string deviceId, string deviceClass, out Dictionary<string, bool> deviceEnableInfo)
         {
             LoggerUtil.LogEntry("deviceId=" + deviceId + ", deviceClass=" + deviceClass);
-            int resultStatus = 2;
+            int resultStatus = Constants.NoMatchingDevicesFound;
             deviceEnableInfo = null;
             JObject jsonObject = EnableDevice(deviceId, deviceClass);
             if (jsonObject == null || !jsonObject.HasValues)
@@ -137,7 +137,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
 
             // Entries are parsed only for status 0 or 1; any other value is returned with a null
             // dictionary.
-            if (resultStatus == 0 || resultStatus == 1)
+            if (resultStatus == Constants.MatchingDevicesFound || resultStatus == Constants.RebootRequired)
             {
                 JArray resultStrings = jsonObject["resultStrings"].ToObject<JArray>();
                 deviceEnableInfo = new Dictionary<string, bool>();
@@ -184,12 +184,12 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                 int resultStatus = GetDeviceStatusList(printQueue.HardwareId, "printer", out printerClassDeviceStatus);
                 // A status of 2 on the first try may mean the bridge is not ready yet, so it is
                 // polled before the node is judged.
-                if (resultStatus == 2)
+                if (resultStatus == Constants.NoMatchingDevicesFound)
                 {
                     resultStatus = RetryAndGetDeviceStatus(out printerClassDeviceStatus, printQueue.HardwareId);
                 }
 
-                if (resultStatus != 2)
+                if (resultStatus != Constants.NoMatchingDevicesFound)
                 {
                     if (IsDeviceDisabled(printerClassDeviceStatus))
                     {
@@ -222,7 +222,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
                     // that contains it.
                     string vidPid = "*" + printerUsbDevice.VidPidString + "*";
                     int resultStatus = GetDeviceStatusList(vidPid, "usb", out usbClassDeviceStatus);
-                    if (resultStatus != 2)
+                    if (resultStatus != Constants.NoMatchingDevicesFound)
                     {
                         if (IsDeviceDisabled(usbClassDeviceStatus))
                         {
@@ -244,18 +244,18 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
         /// </summary>
         public static int RetryAndGetDeviceStatus(out List<DeviceStatusInfo> printerClassDeviceStatus, string deviceHWId)
         {
-            int elapsedTime = 0, resultStatus = 2;
+            int elapsedTime = 0, resultStatus = Constants.NoMatchingDevicesFound;
             printerClassDeviceStatus = null;
 
             LoggerUtil.LogEntry(string.Format("Get device status list. Init wait time. elapsedTime={0}, IsDevNodeRetryDone={1}", elapsedTime, IsDevNodeRetryDone));
             if (!IsDevNodeRetryDone)
             {
-                while ((resultStatus = DeviceUtil.GetDeviceStatusList(deviceHWId, "printer", out printerClassDeviceStatus)) == 2)
+                while ((resultStatus = DeviceUtil.GetDeviceStatusList(deviceHWId, "printer", out printerClassDeviceStatus)) == Constants.NoMatchingDevicesFound)
                 {
-                    Task.Delay(5000).Wait();
-                    elapsedTime += 5000;
+                    Task.Delay(Constants.GetDevNodeStatusInterval).Wait();
+                    elapsedTime += Constants.GetDevNodeStatusInterval;
 
-                    if (elapsedTime >= 45000)
+                    if (elapsedTime >= Constants.GetDevNodeStatusTimeout)
                     {
                         IsDevNodeRetryDone = true;
                         break;
@@ -302,45 +302,45 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
             }
             else
             {
-                ulong hexStatusCode = Convert.ToUInt64(statusCode.Trim());
-                ulong hexProblemCode = Convert.ToUInt64(problemCode.Trim());
-                // 0x8000 is tested before 0x400, so a driver problem wins even when a problem code
-                // is also set.
-                if ((hexStatusCode & 0x8000UL) == 0x8000UL)
+                ulong statusCodeValue = Convert.ToUInt64(statusCode.Trim());
+                ulong problemCodeValue = Convert.ToUInt64(problemCode.Trim());
+                // DnPrivateProblem is tested before DnHasProblem, so a driver problem wins even
+                // when a problem code is also set.
+                if ((statusCodeValue & Constants.DnPrivateProblem) == Constants.DnPrivateProblem)
                 {
                     status = DeviceStatus.DriverProblem;
                 }
-                else if ((hexStatusCode & 0x400UL) != 0)  // We do not care about other status bits for now
+                else if ((statusCodeValue & Constants.DnHasProblem) != 0)  // We do not care about other status bits for now
                 {
-                    switch (hexProblemCode)
+                    switch (problemCodeValue)
                     {
-                        case 22:
+                        case DeviceProblemCode.CM_PROB_DISABLED:
                             status = DeviceStatus.Disabled;
                             break;
 
-                        case 32:
+                        case DeviceProblemCode.CM_PROB_DISABLED_SERVICE:
                             status = DeviceStatus.ServiceDisabled;
                             break;
 
-                        case 1:
-                        case 3:
-                        case 10:
-                        case 18:
-                        case 19:
-                        case 24:
-                        case 28:
-                        case 31:
-                        case 39:
-                        case 40:
+                        case DeviceProblemCode.CM_PROB_NOT_CONFIGURED:
+                        case DeviceProblemCode.CM_PROB_OUT_OF_MEMORY:
+                        case DeviceProblemCode.CM_PROB_FAILED_START:
+                        case DeviceProblemCode.CM_PROB_REINSTALL:
+                        case DeviceProblemCode.CM_PROB_REGISTRY:
+                        case DeviceProblemCode.CM_PROB_DEVICE_NOT_THERE:
+                        case DeviceProblemCode.CM_PROB_FAILED_INSTALL:
+                        case DeviceProblemCode.CM_PROB_FAILED_ADD:
+                        case DeviceProblemCode.CM_PROB_DRIVER_FAILED_LOAD:
+                        case DeviceProblemCode.CM_PROB_DRIVER_SERVICE_KEY_INVALID:
                             status = DeviceStatus.UninstallNeeded;
                             break;
 
-                        case 14:
-                        case 21:
-                        case 38:
-                        case 42:
-                        case 44:
-                        case 47:
+                        case DeviceProblemCode.CM_PROB_NEED_RESTART:
+                        case DeviceProblemCode.CM_PROB_WILL_BE_REMOVED:
+                        case DeviceProblemCode.CM_PROB_DRIVER_FAILED_PRIOR_UNLOAD:
+                        case DeviceProblemCode.CM_PROB_DUPLICATE_DEVICE:
+                        case DeviceProblemCode.CM_PROB_HALTED:
+                        case DeviceProblemCode.CM_PROB_HELD_FOR_EJECT:
                             status = DeviceStatus.RestartNeeded;
                             break;
 
