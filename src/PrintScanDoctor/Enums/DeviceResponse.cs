@@ -132,7 +132,7 @@ namespace Ixvevo.PrintScanDoctor.Enums
             }
 
             // Integer division gives whole seconds, truncated; for example 2999 ms becomes "2".
-            TimeElapsed = (timeElapsed / 1000).ToString();
+            TimeElapsed = (timeElapsed / Constants.Second).ToString();
         }
     }
 

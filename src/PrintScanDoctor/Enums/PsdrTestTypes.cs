@@ -146,8 +146,8 @@ namespace Ixvevo.PrintScanDoctor.Enums
         /// </summary>
         private readonly Dictionary<TestId, int> PsdrTestTimeOutMap = new Dictionary<TestId, int>()
         {
-            { TestId.PrintSpooler, 60000}, { TestId.PrintJobStuckInQueue, 60000 }, { TestId.DeviceManager, 120000 },
-            { TestId.PrintQueueErrors, 60000 }, { TestId.DriverCheck, 60000 }, { TestId.PrinterOffline, 150000 }, { TestId.PortMismatch, 150000 }
+            { TestId.PrintSpooler, Constants.RunSingleTestDefaultTimeout}, { TestId.PrintJobStuckInQueue, Constants.RunSingleTestDefaultTimeout }, { TestId.DeviceManager, Constants.DeviceManagerTestTimeout },
+            { TestId.PrintQueueErrors, Constants.RunSingleTestDefaultTimeout }, { TestId.DriverCheck, Constants.RunSingleTestDefaultTimeout }, { TestId.PrinterOffline, Constants.PrinterOfflineTestTimeout }, { TestId.PortMismatch, Constants.PortMismatchTestTimeout }
         };
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace Ixvevo.PrintScanDoctor.Enums
         {
             // Tests missing from the map fall back to 60000 ms, which is 60 seconds.
             // PrinterOffline and PortMismatch get 150000 ms, which is 150 seconds.
-            int timeOut = 60000;
+            int timeOut = Constants.RunSingleTestDefaultTimeout;
             if (PsdrTestTimeOutMap.ContainsKey(testId))
             {
                 timeOut = PsdrTestTimeOutMap[testId];

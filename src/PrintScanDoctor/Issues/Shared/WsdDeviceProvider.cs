@@ -92,7 +92,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Shared
                 while (remainingSearchTimeSeconds > 0 && !foundDevice)
                 {
                     remainingSearchTimeSeconds -= POLLING_INTERVAL_IN_SECONDS;
-                    await Task.Delay(POLLING_INTERVAL_IN_SECONDS * 1000);
+                    await Task.Delay(POLLING_INTERVAL_IN_SECONDS * Enums.Constants.Second);
                 }
                 _wsdDiscoveryServer.Stop();
                 Utils.LoggerUtil.LogInfo("Exiting Task.... " + Thread.CurrentThread.ManagedThreadId);

@@ -87,9 +87,8 @@ namespace Ixvevo.Bridge.Client.SDKs.DeviceSDK
             // are empty.
             string commandParamsJson = JsonConvert.SerializeObject(new CommandParamsRequest(deviceId, deviceClass));
 
-            // Command id 2 selects disable on the service; the ids 2, 4 and 8 must stay in step
-            // with the service.
-            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, 2u);
+            // The command ids of DeviceServiceCommands must stay in step with the service.
+            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, (uint)DeviceServiceCommands.Disable);
         }
 
         /// <summary>
@@ -102,8 +101,7 @@ namespace Ixvevo.Bridge.Client.SDKs.DeviceSDK
         {
             string commandParamsJson = JsonConvert.SerializeObject(new CommandParamsRequest(deviceId, deviceClass));
 
-            // Command id 4 selects enable.
-            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, 4u);
+            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, (uint)DeviceServiceCommands.Enable);
         }
 
         /// <summary>
@@ -116,8 +114,7 @@ namespace Ixvevo.Bridge.Client.SDKs.DeviceSDK
         {
             string commandParamsJson = JsonConvert.SerializeObject(new CommandParamsRequest(deviceId, deviceClass));
 
-            // Command id 8 selects a status query.
-            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, 8u);
+            return await RpcClientUtil.RunCustomCapabilityCommandAsync<JObject>(client, utilHelper, logger, DeviceServiceName, commandParamsJson, (uint)DeviceServiceCommands.Status);
         }
     }
 }
