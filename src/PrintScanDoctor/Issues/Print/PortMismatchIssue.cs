@@ -12,7 +12,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
     internal class PortMismatchIssue : Issue
     {
         private bool portMismatchFound;
-        private string matchigPortName = string.Empty;
+        private string matchingPortName = string.Empty;
         private readonly DiagnosticsData diagnosticsData;
         private readonly DeviceDiscoveryUtil discoveryUtil = new DeviceDiscoveryUtil();
 
@@ -37,9 +37,9 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
 
                 // An empty result still differs from any named current port, so it counts as a
                 // mismatch and sends Fix down the discovery path.
-                this.matchigPortName = PortUtil.FindMatchingPrinterPort(this.diagnosticsData);
+                this.matchingPortName = PortUtil.FindMatchingPrinterPort(this.diagnosticsData);
 
-                if (!this.matchigPortName.Equals(printQueue.PortName, StringComparison.OrdinalIgnoreCase))
+                if (!this.matchingPortName.Equals(printQueue.PortName, StringComparison.OrdinalIgnoreCase))
                 {
                     this.portMismatchFound = true;
 
@@ -82,28 +82,28 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
                 // is false and no port is changed.
                 if (this.portMismatchFound)
                 {
-                    message += " (Result: Found matching port [" + (this.matchigPortName ?? "null") + "] Current port [" + this.diagnosticsData.PrintQueueData.PortName + "] )";
+                    message += " (Result: Found matching port [" + (this.matchingPortName ?? "null") + "] Current port [" + this.diagnosticsData.PrintQueueData.PortName + "] )";
 
                     UpdateFixResultInfo(true, FixActionId.FindExistingMatchingPrinterPort, message);
 
                     // Discovery runs only when no existing port matched. The out argument
-                    // overwrites matchigPortName with the created port's name.
-                    if (String.IsNullOrEmpty(this.matchigPortName))
+                    // overwrites matchingPortName with the created port's name.
+                    if (String.IsNullOrEmpty(this.matchingPortName))
                     {
                         Device newDevice = this.discoveryUtil.DiscoverMatchingDevice(this.diagnosticsData);
 
                         if (newDevice != null)
                         {
-                            PortUtil.UpdateDeviceDataAndCreatePort(this, newDevice, this.diagnosticsData, out this.matchigPortName);
+                            PortUtil.UpdateDeviceDataAndCreatePort(this, newDevice, this.diagnosticsData, out this.matchingPortName);
                         }
                     }
 
                     // This is checked again because discovery may find no device or may yield no
                     // port name.
-                    if (!String.IsNullOrEmpty(this.matchigPortName))
+                    if (!String.IsNullOrEmpty(this.matchingPortName))
                     {
                         // enable fix to the current non existent port with a matching port
-                        status = PrintUtil.SetPrinterPort(this.diagnosticsData.PrintQueueData.QueueName, this.matchigPortName);
+                        status = PrintUtil.SetPrinterPort(this.diagnosticsData.PrintQueueData.QueueName, this.matchingPortName);
 
                         UpdateFixResultInfo(status, FixActionId.AssignMatchingPrinterPort);
                     }

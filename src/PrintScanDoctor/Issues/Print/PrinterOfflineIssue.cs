@@ -16,7 +16,7 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
         private bool isPrinterReachable;
         private bool isPrinterStatusOffline;
         private bool isPrinterAttributeOffline;
-        private string matchigPortName = string.Empty;
+        private string matchingPortName = string.Empty;
         private readonly DeviceDiscoveryUtil discoveryUtil = new DeviceDiscoveryUtil();
 
         public PrinterOfflineIssue(DiagnosticsData diagnosticsData, TestId testID)
@@ -38,28 +38,28 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
             {
                 EnsureSpoolerIsRunning();
 
-                this.matchigPortName = PortUtil.FindMatchingPrinterPort(this.diagnosticsData);
+                this.matchingPortName = PortUtil.FindMatchingPrinterPort(this.diagnosticsData);
 
                 // The IP address is filled in from the port only when the queue has none, so the
                 // connection check below has an address to test. An empty port name matches
                 // neither branch.
-                if (this.matchigPortName.StartsWith("WSD-") && String.IsNullOrEmpty(this.diagnosticsData.PrintQueueData.IpAddress))
+                if (this.matchingPortName.StartsWith("WSD-") && String.IsNullOrEmpty(this.diagnosticsData.PrintQueueData.IpAddress))
                 {
-                    this.diagnosticsData.PrintQueueData.IpAddress = PortUtil.ReadWsdPortIPAddress(this.matchigPortName);
+                    this.diagnosticsData.PrintQueueData.IpAddress = PortUtil.ReadWsdPortIPAddress(this.matchingPortName);
                 }
 
-                else if (PortUtil.IsTcpIpPrinterPort(this.matchigPortName) && String.IsNullOrEmpty(this.diagnosticsData.PrintQueueData.IpAddress))
+                else if (PortUtil.IsTcpIpPrinterPort(this.matchingPortName) && String.IsNullOrEmpty(this.diagnosticsData.PrintQueueData.IpAddress))
                 {
-                    this.diagnosticsData.PrintQueueData.IpAddress = PortUtil.ReadTcpIpPortIpAddress(this.matchigPortName);
+                    this.diagnosticsData.PrintQueueData.IpAddress = PortUtil.ReadTcpIpPortIpAddress(this.matchingPortName);
                 }
 
-                LoggerUtil.LogInfo("Find matching printer port " + this.matchigPortName);
+                LoggerUtil.LogInfo("Find matching printer port " + this.matchingPortName);
 
                 // Unlike PortMismatchIssue, an empty match is not reported as a mismatch here.
-                if (!String.IsNullOrEmpty(this.matchigPortName) && !this.matchigPortName.Equals(printQueue.PortName, StringComparison.OrdinalIgnoreCase))
+                if (!String.IsNullOrEmpty(this.matchingPortName) && !this.matchingPortName.Equals(printQueue.PortName, StringComparison.OrdinalIgnoreCase))
                 {
                     string message = Messages.ProblemMessages[DetectedProblemId.PortMismatchDetected];
-                    message += " (Result: Current Port [" + printQueue.PortName + "] Matching Port [" + this.matchigPortName + "] )";
+                    message += " (Result: Current Port [" + printQueue.PortName + "] Matching Port [" + this.matchingPortName + "] )";
                     UpdateDiagnoseResultInfo(DetectedProblemId.PortMismatchDetected, message);
 
                     this.foundPortMismatch = true;
@@ -144,11 +144,11 @@ namespace Ixvevo.PrintScanDoctor.Issues.Print
                 // with the new port before later steps read it.
                 if (this.foundPortMismatch)
                 {
-                    status = PrintUtil.SetPrinterPort(this.diagnosticsData.PrintQueueData.QueueName, this.matchigPortName);
+                    status = PrintUtil.SetPrinterPort(this.diagnosticsData.PrintQueueData.QueueName, this.matchingPortName);
 
                     LoggerUtil.LogInfo(String.Format("Set printer port {0}", status));
 
-                    this.diagnosticsData.UpdatePortData(this.matchigPortName);
+                    this.diagnosticsData.UpdatePortData(this.matchingPortName);
 
                     UpdateFixResultInfo(status, FixActionId.AssignMatchingPrinterPort);
                 }

@@ -26,21 +26,21 @@ namespace Ixvevo.PrintScanDoctor.Issues.Shared
             string vidPidString = null;
             try
             {
-                int index = deviceID.ToLower().IndexOf("vid_");
-                if (index != -1)
+                int vidIndex = deviceID.ToLower().IndexOf("vid_");
+                if (vidIndex != -1)
                 {
                     // The four characters after "vid_" are read as hex, so "VID_1A2B" gives 0x1A2B
                     // = 6699.
-                    vid = Convert.ToUInt32(deviceID.Substring(index + 4, 4), 16);
+                    vid = Convert.ToUInt32(deviceID.Substring(vidIndex + 4, 4), 16);
                 }
-                int index1 = deviceID.ToLower().IndexOf("pid_");
-                if (index1 != -1)
+                int pidIndex = deviceID.ToLower().IndexOf("pid_");
+                if (pidIndex != -1)
                 {
-                    pid = Convert.ToUInt32(deviceID.Substring(index1 + 4, 4), 16);
+                    pid = Convert.ToUInt32(deviceID.Substring(pidIndex + 4, 4), 16);
                     // Takes 17 characters from the "vid_" position, enough for
                     // "VID_xxxx&PID_xxxx". This uses the vid index, so when "vid_" is absent the
                     // index is -1 and Substring throws, which the catch logs.
-                    vidPidString = deviceID.Substring(index, 17);
+                    vidPidString = deviceID.Substring(vidIndex, 17);
                 }
             }
             catch (Exception ex)

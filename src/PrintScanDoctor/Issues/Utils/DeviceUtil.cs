@@ -22,14 +22,14 @@ namespace Ixvevo.PrintScanDoctor.Issues.Utils
         public static JObject GetDeviceStatus(string deviceId, string deviceClass)
         {
             LoggerUtil.LogEntry("deviceId=" + deviceId + ", deviceClass=" + deviceClass);
-            JObject DeviceStatus = null;
+            JObject deviceStatus = null;
 
             // The bridge call is async; running it on the thread pool and blocking keeps callers
-            // synchronous. DeviceStatus stays null if the bridge returns nothing.
-            Task.Run(async () => DeviceStatus = await DeviceHelper.GetStatusAsync(deviceId, deviceClass)).Wait();
-            LoggerUtil.LogExit("DeviceInfo=" + DeviceStatus);
+            // synchronous. deviceStatus stays null if the bridge returns nothing.
+            Task.Run(async () => deviceStatus = await DeviceHelper.GetStatusAsync(deviceId, deviceClass)).Wait();
+            LoggerUtil.LogExit("DeviceInfo=" + deviceStatus);
 
-            return DeviceStatus;
+            return deviceStatus;
         }
 
         /// <summary>
