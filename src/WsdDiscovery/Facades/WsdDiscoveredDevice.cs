@@ -324,8 +324,7 @@ namespace Ixvevo.WsdDiscovery.Facades
                                 {
                                     var key = splitted[0];
                                     var value = splitted[1];
-                                    var nomove = key.ToUpper();
-                                    switch (nomove)
+                                    switch (key.ToUpper())
                                     {
                                         case "MDL":
                                             ModelName = value;

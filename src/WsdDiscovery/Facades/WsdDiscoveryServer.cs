@@ -73,8 +73,7 @@ namespace Ixvevo.WsdDiscovery.Facades
                     Envelope env = CreateProbe();
 
                     env.body.ProbeType.Types = WsdSearchType;
-                    bool bRetTmp = await Start(elem, env, timeout);
-                    bRet = bRetTmp && bRet;
+                    bRet = await Start(elem, env, timeout) && bRet;
 
                 }
             // With no timer armed, no interface sent, so Stopped is raised here with a null
@@ -371,7 +370,7 @@ namespace Ixvevo.WsdDiscovery.Facades
         {
             LoggerUtil.LogInfo("WsdDiscoveryServer::CreateProbe");
 
-            var retEnev = new Envelope
+            return new Envelope
             {
                 header = new Header
                 {
@@ -384,14 +383,12 @@ namespace Ixvevo.WsdDiscovery.Facades
                     ProbeType = new HP.Libs.WsdDiscovery.Serialization.ProbeType()
                 }
             };
-
-            return retEnev;
         }
 
         private static Envelope CreateResolve(string struuid)
         {
             LoggerUtil.LogInfo("WsdDiscoveryServer::CreateResolve");
-            var retEnev = new Envelope
+            return new Envelope
             {
                 header = new Header
                 {
@@ -413,7 +410,6 @@ namespace Ixvevo.WsdDiscovery.Facades
                                       }
             }
             };
-            return retEnev;
         }
 
         #region Attributes

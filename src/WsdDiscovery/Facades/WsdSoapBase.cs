@@ -74,11 +74,10 @@ namespace Ixvevo.WsdDiscovery.Facades
                     msTmp.Seek(0, SeekOrigin.Begin);
 
                     TextWriter outStream = server.GetOutputStream(IPAddress.Parse(WsdDiscoveryHostName), "3702");
-                    byte[] temp = msTmp.ToArray();
                     // A null output stream sends nothing, but the method still reports true.
                     if (outStream != null)
                     {
-                        await outStream.WriteAsync(Encoding.Default.GetChars(temp));
+                        await outStream.WriteAsync(Encoding.Default.GetChars(msTmp.ToArray()));
                     }
                 }
             }

@@ -72,11 +72,9 @@ namespace Ixvevo.PrintScanDoctor.Issues.Shared
                 alreadyDiscoveredIPList.Clear();
             foundDevice = false;
 
-            string wsdSearchType = "wsdp:Device";
-
             _wsdDiscoveryServer = new WsdDiscoveryServer(new WsdApiHelper())
             {
-                WsdSearchType = wsdSearchType
+                WsdSearchType = "wsdp:Device"
             };
 
             // The handler is added on each call and never removed, but each call uses a new server
